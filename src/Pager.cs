@@ -46,6 +46,7 @@ namespace Workspaces
 		private int curWS;
 
 		private System.Windows.Forms.Label lab;
+		private System.Windows.Forms.ToolTip tip;
 
 		// Required designer variable.
 		private System.ComponentModel.Container components = null;
@@ -132,6 +133,9 @@ namespace Workspaces
 			}
 			
 			ws = new Workspace[NumWS];
+
+			components = new System.ComponentModel.Container();
+			tip = new System.Windows.Forms.ToolTip(components);
 		}
 
 		// Build the Workspace squares
@@ -267,6 +271,49 @@ namespace Workspaces
 			{
 			}
 			return null;
+		}
+
+		// Puts each ordinary open window on the pager; called by EnumWindows
+		private bool HandleWindow(int hWnd, int lParam)
+		{
+			IntPtr h = new System.IntPtr(hWnd);
+			// Skip hidden, minimized and owned windows and those without a system menu
+			if(!Win32.IsWindowVisible(h) || Win32.IsIconic(h) || Win32.GetWindow(h, Win32.GW_OWNER) != 0
+				|| (Win32.GetWindowLong(h, Win32.GWL_STYLE) & Win32.WS_SYSMENU) == 0)
+				return true;
+
+			// Windows of the other workspaces are left where they are
+			int i = WindowIsRepresented(curWS, hWnd);
+			if(i == -1 && WindowIsRepresented(-1, hWnd) != -1)
+				return true;
+
+			// The window's rectangle, scaled from the screen to a square
+			Win32.Rect r = new Win32.Rect();
+			Win32.GetWindowRect(h, ref r);
+			Rectangle b = new Rectangle(ws[curWS].Left + r.left * WS_Width / ScreenWidth,
+				ws[curWS].Top + r.top * WS_Height / ScreenHeight,
+				r.Width * WS_Width / ScreenWidth, r.Height * WS_Height / ScreenHeight);
+
+			if(i != -1)
+			{
+				if(!wnds[curWS][i].isDragging)
+					wnds[curWS][i].Bounds = b;
+				return true;
+			}
+
+			WindowRep wnd = new WindowRep(b.X, b.Y, b.Width, b.Height, curWS);
+			wnd.hWnd = hWnd;
+			wnd.wndIcon = GetWindowSmallIconAsBitmap(hWnd);
+			wnd.ConstraintRect = this.ClientRectangle;
+			wnd.StartDrag += new System.EventHandler(Wnd_StartDrag);
+			wnd.Drag += new System.EventHandler(Wnd_Drag);
+			wnd.StopDrag += new System.EventHandler(Wnd_StopDrag);
+			tip.SetToolTip(wnd, GetWinTitle(hWnd).ToString());
+			wnds[curWS].Add(wnd);
+			this.Controls.Add(wnd);
+			// Above the squares
+			wnd.BringToFront();
+			return true;
 		}
 
         /// <summary>
@@ -499,6 +546,7 @@ namespace Workspaces
 					// repositioned.
 					wnds[i][j].Left += curLeft - ws[i].Left;
 					wnds[i][j].Top += curTop - ws[i].Top;
+					wnds[i][j].ConstraintRect = new Rectangle(0, 0, wid, ht);
 				}
 
 				ws[i].Left = curLeft;

@@ -145,6 +145,10 @@ namespace Workspaces
 			base.OnMouseMove(e);
 			if(isDragging)
 			{
+				// The MouseEventArgs is passed on unchanged; Pager.Wnd_Drag casts it back. It is
+				// raised before the move, while e is still relative to the tile's Left and Top.
+				OnDrag(e);
+
 				// Set new coords
 				int x = Math.Max(ConstraintRect.Left, e.X + Left - drag_offsetX);
 				int y = Math.Max(ConstraintRect.Top, e.Y + Top - drag_offsetY);
@@ -161,9 +165,6 @@ namespace Workspaces
 
 				this.Left = x;
 				this.Top = y;
-
-				// The MouseEventArgs is passed on unchanged; Pager.Wnd_Drag casts it back.
-				OnDrag(e);
 			}
 		}
 
