@@ -145,8 +145,8 @@ namespace Workspaces
 			base.OnMouseMove(e);
 			if(isDragging)
 			{
-				// The MouseEventArgs is passed on unchanged; Pager.Wnd_Drag casts it back. It is
-				// raised before the move, while e is still relative to the tile's Left and Top.
+				// The MouseEventArgs is passed on unchanged; Pager.Wnd_Drag casts it back.
+				// Raised before the move, while e is still relative to the tile's Left and Top.
 				OnDrag(e);
 
 				// Set new coords

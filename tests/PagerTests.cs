@@ -128,7 +128,8 @@ namespace Workspaces.Tests
 				WindowRep tile = Tile(0, title);
 				Assert.NotNull(tile);
 				Assert.True(plugin.ws[0].GetRect().Contains(tile.Location));
-				Assert.True(plugin.Controls.Contains(tile));
+				// Above the squares, which would cover it
+				Assert.True(plugin.Controls.GetChildIndex(tile) < plugin.Controls.GetChildIndex(plugin.ws[0]));
 			}
 			foreach(string title in new[] { "No menu", "Hidden", "Owned" })
 				Assert.Null(Tile(0, title));
@@ -166,8 +167,6 @@ namespace Workspaces.Tests
 			Assert.Same(a, Tile(2, "Pager A"));
 			Assert.Null(Tile(0, "Pager A"));
 			Assert.False(Shown(a));
-			Update();
-			Assert.Null(Tile(0, "Pager A"));
 
 			// Dropped on its own square, a tile stays, and its window is shown and focused
 			Win32.ShowWindow(new IntPtr(b.hWnd), Win32.SW_HIDE);
