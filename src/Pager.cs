@@ -103,7 +103,6 @@ namespace Workspaces
 				BuildWorkspaces();
 				BuildWindows();
 				UpdateLayout(w, h);
-				StartTimer();
 				// The label is created here rather than in the constructor, so SelectWorkspace,
 				// which writes lab.Text, must stay after this call.
 				this.InitializeComponent();
@@ -201,6 +200,7 @@ namespace Workspaces
                     !Win32.IsWindowVisible(new System.IntPtr(wnds[curWS][i].hWnd)))
 				{
 					this.Controls.Remove(wnds[curWS][i]);
+					wnds[curWS][i].Dispose();
 					wnds[curWS].RemoveAt(i);
 					// RemoveAt shifts the next tile into slot i, so the same index is checked
 					// again.

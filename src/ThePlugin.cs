@@ -82,7 +82,7 @@ namespace Workspaces
 					"Title", 
 					pluginName, 
 					"Description",
-					pluginName,
+					pluginDesc,
 					"Icon",
 					""
 				};
@@ -134,9 +134,11 @@ namespace Workspaces
 		{
 			if(command == GoogleDesktopDisplayPluginCommand.kAboutCommandID)
 			{
-				AboutDlg ad = new AboutDlg();
-				// ShowDialog blocks until OK is pressed, because the dialog has no control box.
-				ad.ShowDialog();
+				using(AboutDlg ad = new AboutDlg())
+				{
+					// ShowDialog blocks until OK is pressed, because the dialog has no control box.
+					ad.ShowDialog();
+				}
 			}
 		}
 
@@ -183,7 +185,7 @@ namespace Workspaces
                 StopShowingContent();
 		}
 
-        public void GetPageContainer(out Object site)
+        public void GetSite(ref Guid riid, out Object site)
         {
             site = displaySite;
         }

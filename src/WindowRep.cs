@@ -75,12 +75,12 @@ namespace Workspaces
 			if(isDragging) 
 			{
 				g.FillRectangle(Brushes.DarkBlue, r);
-				g.DrawRectangle(new Pen(Brushes.Black, 2), r);
+				using(Pen p = new Pen(Brushes.Black, 2)) g.DrawRectangle(p, r);
 			}
 			else 
 			{
 				g.FillRectangle(Brushes.LightGray, r);
-				g.DrawRectangle(new Pen(Brushes.SlateGray, 2), r);
+				using(Pen p = new Pen(Brushes.SlateGray, 2)) g.DrawRectangle(p, r);
 			}
 
 			// Draw the icon, if available
@@ -178,8 +178,8 @@ namespace Workspaces
 
 		private void MoveIt(Object sender, System.EventArgs e)
 		{
-			this.Left = f((double)(move_curTime/move_totalTimeMs), move_Start.X, move_Dest.X);
-			this.Top = f((double)(move_curTime/move_totalTimeMs), move_Start.Y, move_Dest.Y);
+			this.Left = f((double)move_curTime/move_totalTimeMs, move_Start.X, move_Dest.X - move_Start.X);
+			this.Top = f((double)move_curTime/move_totalTimeMs, move_Start.Y, move_Dest.Y - move_Start.Y);
 
 			if(move_curTime >= move_totalTimeMs)
 			{

@@ -240,7 +240,7 @@ public interface IPropertyPage
 {
   void SetPageSite(IPropertyPageSite site);
 
-  void Activate(IntPtr wndParent, ref Rectangle rect, bool modal);
+  void Activate(IntPtr wndParent, ref Win32.Rect rect, bool modal);
 
   void Deactivate();
 
@@ -250,7 +250,7 @@ public interface IPropertyPage
 
   void Show(uint cmdShow);
 
-  void Move(ref Rectangle rect);
+  void Move(ref Win32.Rect rect);
 
   /// <summary>
   /// PreserveSig hands back the raw HRESULT, so zero and one both arrive as values instead of one
@@ -261,7 +261,7 @@ public interface IPropertyPage
 
   void Apply();
 
-  void Help([MarshalAs(UnmanagedType.LPWStr)] ref string helpDir);
+  void Help([MarshalAs(UnmanagedType.LPWStr)] string helpDir);
 
   [PreserveSig]
   uint TranslateAccelerator(ref Message msg);
@@ -303,7 +303,7 @@ public interface IObjectWithSite
 {
   void SetSite([MarshalAs(UnmanagedType.IUnknown)] object site);
 
-  void GetPageContainer([MarshalAs(UnmanagedType.IUnknown)] out object site);
+  void GetSite(ref Guid riid, [MarshalAs(UnmanagedType.IUnknown)] out object site);
 }
 
 [ComImport, Guid("9BFBBC02-EFF1-101A-84ED-00AA00341D07"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]

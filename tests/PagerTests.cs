@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using GoogleDesktopDisplayLib;
 using Xunit;
@@ -19,6 +20,7 @@ namespace Workspaces.Tests
 	public class PagerTests : IDisposable
 	{
 		ThePlugin plugin = new ThePlugin();
+		Site site = new Site();
 		List<Form> forms = new List<Form>();
 
 		Form Open(string title, bool controlBox = true, bool show = true, Form owner = null)
@@ -36,7 +38,7 @@ namespace Workspaces.Tests
 		void Start(params string[] titles)
 		{
 			foreach(string t in titles) Open(t);
-			plugin.SetSite(new Site());
+			plugin.SetSite(site);
 		}
 
 		void Update()
@@ -68,6 +70,21 @@ namespace Workspaces.Tests
 			Mouse(tile, "Down", 1, 1);
 			Mouse(tile, "Move", plugin.ws[square].Left + 5 - tile.Left, plugin.ws[square].Top + 5 - tile.Top);
 			Mouse(tile, "Up", 1, 1);
+		}
+
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		delegate int GetSiteCall(IntPtr self, ref Guid riid, out IntPtr site);
+
+		// The host asks for its site back as COM does, through IObjectWithSite's table of methods
+		object NativeGetSite()
+		{
+			IntPtr itf = Marshal.GetComInterfaceForObject(plugin, typeof(IObjectWithSite));
+			GetSiteCall call = (GetSiteCall)Marshal.GetDelegateForFunctionPointer(
+				Marshal.ReadIntPtr(Marshal.ReadIntPtr(itf), 4 * IntPtr.Size), typeof(GetSiteCall));
+			Guid unknown = typeof(IUnknown).GUID;
+			IntPtr result;
+			Assert.Equal(0, call(itf, ref unknown, out result));
+			return Marshal.GetObjectForIUnknown(result);
 		}
 
 		public void Dispose()
@@ -200,6 +217,7 @@ namespace Workspaces.Tests
 			Drop(a, 2);
 			plugin.WS_Click(plugin.ws[1], EventArgs.Empty);
 			Assert.False(Shown(a) || Shown(b));
+			Assert.Same(site, NativeGetSite());
 
 			plugin.SetSite(null);
 			Assert.True(Shown(a) && Shown(b));
