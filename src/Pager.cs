@@ -146,21 +146,21 @@ namespace Workspaces
 			}
 		}
 
-		public void AppendWorkspace(string name, int @where) 
+		public void AppendWorkspace(string name, int where) 
 		{
-			// @where must be 0 to NumWS-1 or the array access throws.
-			ws[@where] = new Workspace(name); // Create the object representation
+			// where must be 0 to NumWS-1 or the array access throws.
+			ws[where] = new Workspace(name); // Create the object representation
 					
-			ws[@where].Width = WS_Width; // Set its size to the predefined value
-			ws[@where].Height = WS_Height;
+			ws[where].Width = WS_Width; // Set its size to the predefined value
+			ws[where].Height = WS_Height;
 					
 			// Associate event handlers
-			ws[@where].Click += new System.EventHandler(WS_Click);
+			ws[where].Click += new System.EventHandler(WS_Click);
 
 			// Put the Workspace's graphic representation on the control, and send it to
 			// the background
-			ws[@where].SendToBack();
-			this.Controls.Add(ws[@where]);
+			ws[where].SendToBack();
+			this.Controls.Add(ws[where]);
 		}
 
 
@@ -564,13 +564,13 @@ namespace Workspaces
 
 		
 		// Selects a workspace
-		private void SelectWorkspace(int x)
+		private void SelectWorkspace(int newWS)
 		{
 			if(selectedWS >= 0 && selectedWS < NumWS)
 				ws[selectedWS].DeSelectMe();
-			ws[x].SelectMe();
-			this.lab.Text = ws[x].WSName;
-			selectedWS = x;
+			ws[newWS].SelectMe();
+			this.lab.Text = ws[newWS].WSName;
+			selectedWS = newWS;
 		}
 
 		/// <summary>

@@ -170,16 +170,16 @@ namespace Workspaces
 
 		// Kinematic evolution ;-)
 
-		private int f(double t, int a, int b)
+		private int EaseIn(double t, int start, int distance)
 		{
-			// For example, t 0.5, a 10 and b 40 give 10 + 0.25 × 40 = 20.
-			return (int)(a + t*t*b);
+			// For example, t 0.5, start 10 and distance 40 give 10 + 0.25 × 40 = 20.
+			return (int)(start + t*t*distance);
 		}
 
 		private void MoveIt(Object sender, System.EventArgs e)
 		{
-			this.Left = f((double)move_curTime/move_totalTimeMs, move_Start.X, move_Dest.X - move_Start.X);
-			this.Top = f((double)move_curTime/move_totalTimeMs, move_Start.Y, move_Dest.Y - move_Start.Y);
+			this.Left = EaseIn((double)move_curTime/move_totalTimeMs, move_Start.X, move_Dest.X - move_Start.X);
+			this.Top = EaseIn((double)move_curTime/move_totalTimeMs, move_Start.Y, move_Dest.Y - move_Start.Y);
 
 			if(move_curTime >= move_totalTimeMs)
 			{
