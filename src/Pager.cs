@@ -120,7 +120,7 @@ namespace Workspaces
 
 			// Variables
 			halfSelectedWS = -1; // No half-selected ws yet
-			selectedWS = 0;
+			selectedWS = WS_Default;
 			draggedWindow = -1;
 
             // Every workspace gets its list up front so wnds[i] is never null; ws entries stay
@@ -518,10 +518,10 @@ namespace Workspaces
 		// layout algorithm or something. :-)
 		public void UpdateLayout(int wid, int ht)
 		{
-			// Integer division happens before Floor. For example, wid 191 gives (191 - 20 + 1) /
-			// 43 = 4, so all four squares fit in one row.
+			// For example, wid 191 gives (191 - 20 + 1) / 43 = 4, so all four squares fit in one
+			// row.
 			int neededWid = wid - WS_LeftMargin - WS_RightMargin + WS_Spacing;
-			int maxPerRow = (int)Math.Floor((double)(neededWid/(WS_Width + WS_Spacing)));
+			int maxPerRow = neededWid/(WS_Width + WS_Spacing);
 			// Below a width of 62 not even one square fits, and the layout is left as it was.
 			if(maxPerRow == 0) return; // Can't handle downsizing to this limit
 
