@@ -67,7 +67,6 @@ namespace Workspaces
 					{
 						subkey.SetValue("", "131457");
 					}
-					k.CreateSubKey("Control").Close();
 					k.SetValue("", pluginName);
 					using( RegistryKey subkey = k.CreateSubKey("Description") ) 
 					{
